@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace GameSetup
+{
+    public partial class App : Application
+    {
+    }
+}
