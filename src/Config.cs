@@ -13,6 +13,7 @@ namespace GameSetup
         public const string PACKAGE_NAME = "828B5831.HiddenCityMysteryofShadows2G5";
         public const string CDN_PROD_FILE_NAME = "game.appxbundle";
         public const string CDN_TEST_FILE_NAME = "game.appxbundle";
+        public const string LOGO_ICON = "logo.png";
 
         /// <summary>
         /// Keyed by language tag. The Chinese entries use script tags (zh-Hans, zh-Hant), so a
