@@ -210,14 +210,18 @@ namespace GameSetup
 				{
 					if (m_OnInstallCompleted != null)
 					{
-						// A failed deployment passes its ErrorText to the callback; success, and
-						// also cancellation, pass null.
-						m_OnInstallCompleted(operation.Status == AsyncStatus.Error ? operation.GetResults().ErrorText : null);
+						// A failed deployment passes its ErrorText to the callback, a canceled one a
+						// message of its own; only success passes null.
+						m_OnInstallCompleted(operation.Status == AsyncStatus.Error ? operation.GetResults().ErrorText : operation.Status == AsyncStatus.Canceled ? "Installation was canceled by the OS" : null);
 					}
 				};
 			}
-			catch
+			catch (Exception exception)
 			{
+				if (m_OnInstallCompleted != null)
+				{
+					m_OnInstallCompleted(exception.Message);
+				}
 			}
 		}
 
@@ -329,13 +333,13 @@ namespace GameSetup
 				File.Delete(appxLocalPath);
 				if (m_OnInstallCompleted != null)
 				{
-					m_OnInstallCompleted(operation.Status == AsyncStatus.Error ? operation.GetResults().ErrorText : null);
+					m_OnInstallCompleted(operation.Status == AsyncStatus.Error ? operation.GetResults().ErrorText : operation.Status == AsyncStatus.Canceled ? "Installation was canceled by the OS" : null);
 				}
 			};
 
-			// This checks the status synchronously, right after the call returns, so an operation
-			// that has already failed or been canceled may reach m_OnInstallCompleted both here
-			// and from the Completed handler.
+			// This checks the status synchronously, right after the call returns, and only logs an
+			// operation that has already failed or been canceled: the Completed handler, which runs
+			// at once when set on an ended operation, reports it to m_OnInstallCompleted.
 			string errorText = null;
 			if (operation.Status == AsyncStatus.Error)
 			{
@@ -349,11 +353,6 @@ namespace GameSetup
 			if (errorText != null)
 			{
 				Trace.WriteLine("[G5INSTALLER] Error: install failed - " + errorText);
-
-				if (m_OnInstallCompleted != null)
-				{
-					m_OnInstallCompleted(errorText);
-				}
 			}
 		}
 

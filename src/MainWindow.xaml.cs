@@ -551,7 +551,10 @@ namespace GameSetup
             }
             if (text != null)
             {
-                ShowError(text);
+                Application.Current.Dispatcher.InvokeAsync(new Action(delegate
+                {
+                    ShowError(text);
+                }));
             }
         }
 
