@@ -37,7 +37,7 @@ namespace GameSetup
 
         private const string CDN_URL_TEST = "https://cdn.test.store.example/games/";
 
-        private const int TRACKING_ID_LENGHT = 36;
+        private const int TRACKING_ID_LENGTH = 36;
 
         private Package m_Installed = null;
 
@@ -57,22 +57,22 @@ namespace GameSetup
 
         public MainWindow()
         {
-            bool flag = false;
+            bool isTestMode = false;
             string[] commandLineArgs = Environment.GetCommandLineArgs();
             for (int i = 1; i < commandLineArgs.Length; i++)
             {
                 if (commandLineArgs[i] == "G5_TEST")
                 {
                     Trace.WriteLine("[G5INSTALLER] Info: Test mode forced");
-                    flag = true;
+                    isTestMode = true;
                     break;
                 }
             }
             Trace.WriteLine("[G5INSTALLER] Info: ComputerName=" + Environment.MachineName);
             // Test mode is on when the command-line argument was given or the machine name starts
             // with one of these prefixes.
-            flag = (flag || Environment.MachineName.StartsWith("G5_TEST") || Environment.MachineName.StartsWith("g5-test") || Environment.MachineName.StartsWith("ELNOLOR-TEST"));
-            if (flag)
+            isTestMode = (isTestMode || Environment.MachineName.StartsWith("G5_TEST") || Environment.MachineName.StartsWith("g5-test") || Environment.MachineName.StartsWith("ELNOLOR-TEST"));
+            if (isTestMode)
             {
                 m_FileName = "game.appxbundle";
                 CDN_URL = CDN_URL_TEST;
@@ -117,20 +117,20 @@ namespace GameSetup
 
         private void InitTrackingID()
         {
-            int num = AppDomain.CurrentDomain.FriendlyName.LastIndexOf("_");
-            if (num == -1)
+            int underscoreIndex = AppDomain.CurrentDomain.FriendlyName.LastIndexOf("_");
+            if (underscoreIndex == -1)
             {
                 Trace.WriteLine("[G5INSTALLER] Error: No tracking ID. File name - '" + AppDomain.CurrentDomain.FriendlyName + "'");
                 return;
             }
-            int num2 = AppDomain.CurrentDomain.FriendlyName.LastIndexOf(".");
+            int dotIndex = AppDomain.CurrentDomain.FriendlyName.LastIndexOf(".");
             // Takes the text between the last '_' and the last '.' of the executable's file name.
             // For example, "setup_ab12cd.exe" gives "ab12cd".
-            TRACKING_ID = AppDomain.CurrentDomain.FriendlyName.Substring(num + 1, num2 - (num + 1));
-            if (TRACKING_ID.Length > TRACKING_ID_LENGHT)
+            TRACKING_ID = AppDomain.CurrentDomain.FriendlyName.Substring(underscoreIndex + 1, dotIndex - (underscoreIndex + 1));
+            if (TRACKING_ID.Length > TRACKING_ID_LENGTH)
             {
                 // Longer IDs are cut to the first 36 characters.
-                TRACKING_ID = TRACKING_ID.Remove(TRACKING_ID_LENGHT);
+                TRACKING_ID = TRACKING_ID.Remove(TRACKING_ID_LENGTH);
             }
         }
 
@@ -138,12 +138,11 @@ namespace GameSetup
         {
             PackageManager packageManager = new PackageManager();
             // An empty user security ID searches the packages of the current user.
-            IEnumerable<Package> enumerable = packageManager.FindPackagesForUser("");
-            foreach (Package current in enumerable)
+            foreach (Package package in packageManager.FindPackagesForUser(""))
             {
-                if (current.Id.Name == Config.PACKAGE_NAME)
+                if (package.Id.Name == Config.PACKAGE_NAME)
                 {
-                    m_Installed = current;
+                    m_Installed = package;
                     break;
                 }
             }
@@ -165,37 +164,37 @@ namespace GameSetup
                 }
                 m_ServerVersion = xmlDocument.DocumentElement.Attributes["Version"].Value;
                 UpdateSituationalText();
-                bool flag = false;
+                bool isARM = false;
                 string processorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE", EnvironmentVariableTarget.Machine);
                 if (!string.IsNullOrEmpty(processorArchitecture))
                 {
                     Trace.WriteLine("[G5INSTALLER] Info: PROCESSOR_ARCHITECTURE=" + processorArchitecture);
-                    flag = processorArchitecture.ToUpper().Contains("ARM");
+                    isARM = processorArchitecture.ToUpper().Contains("ARM");
                 }
                 // A 64-bit OS that reports ARM is treated as ARM64. Without the variable, the
                 // choice falls back to x64 or x86.
-                string arch = Environment.Is64BitOperatingSystem ? (flag ? "ARM64" : "x64") : (flag ? "ARM" : "x86");
+                string arch = Environment.Is64BitOperatingSystem ? (isARM ? "ARM64" : "x64") : (isARM ? "ARM" : "x86");
                 Trace.WriteLine("[G5INSTALLER] Info: Selected arch - '" + arch + "'");
-                HashSet<string> hashSet = new HashSet<string>(ARCH_DEPENDENCIES[arch]);
-                HashSet<string> hashSet2 = new HashSet<string>();
+                HashSet<string> selectedDependencies = new HashSet<string>(ARCH_DEPENDENCIES[arch]);
+                HashSet<string> fileDependencies = new HashSet<string>();
                 // Only the first Dependencies element is read. Only Package children whose
                 // Architecture the machine accepts are kept.
                 foreach (XmlNode xmlNode in xmlDocument.DocumentElement.GetElementsByTagName("Dependencies")[0])
                 {
-                    if (xmlNode.Name == "Package" && hashSet.Contains(xmlNode.Attributes["Architecture"].Value))
+                    if (xmlNode.Name == "Package" && selectedDependencies.Contains(xmlNode.Attributes["Architecture"].Value))
                     {
-                        string text = CDN_URL + "/" + xmlNode.Attributes["Uri"].Value;
+                        string dependencyUrl = CDN_URL + "/" + xmlNode.Attributes["Uri"].Value;
                         // The set drops repeated URLs, so each dependency is logged and passed to
                         // the installer once.
-                        if (hashSet2.Add(text))
+                        if (fileDependencies.Add(dependencyUrl))
                         {
-                            Trace.WriteLine("[G5INSTALLER] Info: Dependency - '" + text + "'");
+                            Trace.WriteLine("[G5INSTALLER] Info: Dependency - '" + dependencyUrl + "'");
                         }
                     }
                 }
-                foreach (string current in hashSet2)
+                foreach (string dependencyUrl in fileDependencies)
                 {
-                    m_Dependencies.Add(new Uri(current));
+                    m_Dependencies.Add(new Uri(dependencyUrl));
                 }
             }
             catch (Exception ex)
@@ -214,49 +213,47 @@ namespace GameSetup
             {
                 return false;
             }
-            string[] array = m_ServerVersion.Split(new char[]
-            {'.'
-            });
+            string[] serverVersions = m_ServerVersion.Split('.');
             // The server version must have exactly four non-empty dot-separated parts.
             // Convert.ToUInt16 throws on any part that is not a number from 0 to 65535.
-            if (array.Length != 4 || string.IsNullOrEmpty(array[0]) || string.IsNullOrEmpty(array[1]) || string.IsNullOrEmpty(array[2]) || string.IsNullOrEmpty(array[3]))
+            if (serverVersions.Length != 4 || string.IsNullOrEmpty(serverVersions[0]) || string.IsNullOrEmpty(serverVersions[1]) || string.IsNullOrEmpty(serverVersions[2]) || string.IsNullOrEmpty(serverVersions[3]))
             {
                 Trace.WriteLine("[G5INSTALLER] Error: can't parse server version of game.");
                 return false;
             }
-            PackageVersion packageVersion;
-            packageVersion.Major = Convert.ToUInt16(array[0]);
-            packageVersion.Minor = Convert.ToUInt16(array[1]);
-            packageVersion.Build = Convert.ToUInt16(array[2]);
-            packageVersion.Revision = Convert.ToUInt16(array[3]);
+            PackageVersion serverVersion;
+            serverVersion.Major = Convert.ToUInt16(serverVersions[0]);
+            serverVersion.Minor = Convert.ToUInt16(serverVersions[1]);
+            serverVersion.Build = Convert.ToUInt16(serverVersions[2]);
+            serverVersion.Revision = Convert.ToUInt16(serverVersions[3]);
             // Compares field by field from Major to Revision. The first field that differs
             // decides.
-            if (packageVersion.Major > m_Installed.Id.Version.Major)
+            if (serverVersion.Major > m_Installed.Id.Version.Major)
             {
                 return false;
             }
-            if (packageVersion.Major < m_Installed.Id.Version.Major)
+            if (serverVersion.Major < m_Installed.Id.Version.Major)
             {
                 return true;
             }
-            if (packageVersion.Minor > m_Installed.Id.Version.Minor)
+            if (serverVersion.Minor > m_Installed.Id.Version.Minor)
             {
                 return false;
             }
-            if (packageVersion.Minor < m_Installed.Id.Version.Minor)
+            if (serverVersion.Minor < m_Installed.Id.Version.Minor)
             {
                 return true;
             }
-            if (packageVersion.Build > m_Installed.Id.Version.Build)
+            if (serverVersion.Build > m_Installed.Id.Version.Build)
             {
                 return false;
             }
-            if (packageVersion.Build < m_Installed.Id.Version.Build)
+            if (serverVersion.Build < m_Installed.Id.Version.Build)
             {
                 return true;
             }
             // An equal version counts as current, so the game launches instead of updating.
-            return packageVersion.Revision <= m_Installed.Id.Version.Revision;
+            return serverVersion.Revision <= m_Installed.Id.Version.Revision;
         }
 
         private void UpdateSituationalText()
@@ -265,7 +262,7 @@ namespace GameSetup
             string key;
             // Shows the server version when installing or updating, and the installed version when
             // launching.
-            string gameName = m_ServerVersion;
+            string versionText = m_ServerVersion;
             if (m_Installed == null)
             {
                 format = "TEXT_INSTALL_GAME";
@@ -282,20 +279,16 @@ namespace GameSetup
                 {
                     format = "TEXT_LAUNCH_GAME";
                     key = "TEXT_LAUNCH";
-                    gameName = string.Format("{0}.{1}.{2}.{3}", new object[]
-                    {m_Installed.Id.Version.Major,
-					m_Installed.Id.Version.Minor,
-					m_Installed.Id.Version.Build,
-					m_Installed.Id.Version.Revision
-                    });
+                    versionText = string.Format("{0}.{1}.{2}.{3}", m_Installed.Id.Version.Major, m_Installed.Id.Version.Minor,
+                        m_Installed.Id.Version.Build, m_Installed.Id.Version.Revision);
                 }
             }
             // The localized template gets the game name as its {0} placeholder.
             TryInitTextControl("GAME_NAME_TEXT", string.Format(Localization.GetString(format), m_GameName));
-            TryInitTextControl("GAME_VERSION_TEXT", gameName);
+            TryInitTextControl("GAME_VERSION_TEXT", versionText);
             Button button = (Button)FindName("ACTION_BUTTON");
-            string @string = Localization.GetString(key);
-            button.Content = (string.IsNullOrEmpty(@string) ? button.Content : @string);
+            string buttonText = Localization.GetString(key);
+            button.Content = (string.IsNullOrEmpty(buttonText) ? button.Content : buttonText);
         }
 
         private void LaunchGameAndShutdown()
@@ -304,7 +297,7 @@ namespace GameSetup
             // The window is hidden at once. The app shuts down only after the launch request
             // finishes, whether or not it succeeded.
             Hide();
-            Launcher.LaunchUriAsync(new Uri(requestUri)).Completed = new AsyncOperationCompletedHandler<bool>((result, status) =>
+            Launcher.LaunchUriAsync(new Uri(requestUri)).Completed = new AsyncOperationCompletedHandler<bool>((asyncOperation, asyncStatus) =>
             {
                 // The completion handler can run off the UI thread, so shutdown is marshalled to
                 // the dispatcher.
@@ -318,15 +311,15 @@ namespace GameSetup
         private void TryInitTextControl(string _ControlName, string _Param = "")
         {
             TextBlock textBlock = (TextBlock)FindName(_ControlName);
-            string @string = Localization.GetString(_ControlName);
+            string localizedText = Localization.GetString(_ControlName);
             if (string.IsNullOrEmpty(_Param))
             {
-                textBlock.Text = (string.IsNullOrEmpty(@string) ? textBlock.Text : @string);
+                textBlock.Text = (string.IsNullOrEmpty(localizedText) ? textBlock.Text : localizedText);
                 return;
             }
             // The localized string, or else the XAML text, is used as a format template. The XAML
             // texts use "{}{0}" so that they read as "{0}".
-            textBlock.Text = string.Format(string.IsNullOrEmpty(@string) ? textBlock.Text : @string, _Param);
+            textBlock.Text = string.Format(string.IsNullOrEmpty(localizedText) ? textBlock.Text : localizedText, _Param);
         }
 
         private void InitInterface()
@@ -446,11 +439,11 @@ namespace GameSetup
                 PackageManager packageManager = new PackageManager();
                 // ForceTargetAppShutdown closes a running copy of the game so it can be replaced.
                 IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> operation = packageManager.AddPackageByAppInstallerFileAsync(new Uri(GetGameUrl()), AddPackageByAppInstallerOptions.ForceTargetAppShutdown, packageManager.GetDefaultPackageVolume());
-                operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, DeploymentProgress progress)
+                operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, DeploymentProgress progress)
                 {
                     UpdateProgress(progress.percentage);
                 };
-                operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, AsyncStatus progress)
+                operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, AsyncStatus asyncStatus)
                 {
                     OnInstallComplete(operation);
                 };
@@ -464,17 +457,17 @@ namespace GameSetup
         {
             string gameUrl = GetGameUrl();
             string appxLocalPath = GetAppxLocalPath();
-            string text = Path.GetTempPath() + "G5Installer";
-            string path = text + "\\com.g5e.hiddencity.winrt.g5en";
+            string installerFolder = Path.GetTempPath() + "G5Installer";
+            string xpromoFolder = installerFolder + "\\com.g5e.hiddencity.winrt.g5en";
             try
             {
-                if (!Directory.Exists(text))
+                if (!Directory.Exists(installerFolder))
                 {
-                    Directory.CreateDirectory(text);
+                    Directory.CreateDirectory(installerFolder);
                 }
-                if (!Directory.Exists(path))
+                if (!Directory.Exists(xpromoFolder))
                 {
-                    Directory.CreateDirectory(path);
+                    Directory.CreateDirectory(xpromoFolder);
                 }
                 // A leftover file from an earlier run is removed before downloading.
                 if (File.Exists(appxLocalPath))
@@ -523,37 +516,37 @@ namespace GameSetup
             // The game package and the dependency URLs chosen earlier are deployed together.
             // ForceApplicationShutdown closes a running game first.
             IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> operation = packageManager.AddPackageAsync(new Uri(appxLocalPath), m_Dependencies, DeploymentOptions.ForceApplicationShutdown);
-            operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, DeploymentProgress progress)
+            operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, DeploymentProgress progress)
             {
                 // Scales deployment progress into the last quarter. For example, 50% gives 75 + 12
                 // = 87 (12.5 rounds to 12).
                 UpdateProgress(75u + Convert.ToUInt32(progress.percentage * 0.25));
             };
-            operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, AsyncStatus progress)
+            operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, AsyncStatus asyncStatus)
             {
                 OnInstallComplete(operation);
                 // The downloaded file is deleted after the completion handling has been queued.
                 File.Delete(appxLocalPath);
             };
-            string text = null;
+            string errorText = null;
             // Checked right after starting, so only a failure reported immediately is caught here.
             // Later failures arrive through Completed.
             if (operation.Status == AsyncStatus.Error)
             {
-                text = operation.GetResults().ErrorText;
+                errorText = operation.GetResults().ErrorText;
             }
             else
             {
                 if (operation.Status == AsyncStatus.Canceled)
                 {
-                    text = "Installation was canceled by the OS";
+                    errorText = "Installation was canceled by the OS";
                 }
             }
-            if (text != null)
+            if (errorText != null)
             {
                 Application.Current.Dispatcher.InvokeAsync(new Action(delegate
                 {
-                    ShowError(text);
+                    ShowError(errorText);
                 }));
             }
         }
