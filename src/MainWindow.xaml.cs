@@ -49,7 +49,7 @@ namespace GameSetup
 
         private string m_TextProgressTemplate = "";
 
-        private string m_FileName = "game.appxbundle";
+        private string m_FileName = Config.CDN_PROD_FILE_NAME;
 
         private string m_ServerVersion = "...";
 
@@ -74,11 +74,11 @@ namespace GameSetup
             isTestMode = (isTestMode || Environment.MachineName.StartsWith("G5_TEST") || Environment.MachineName.StartsWith("g5-test") || Environment.MachineName.StartsWith("ELNOLOR-TEST"));
             if (isTestMode)
             {
-                m_FileName = "game.appxbundle";
+                m_FileName = Config.CDN_TEST_FILE_NAME;
                 CDN_URL = CDN_URL_TEST;
             }
             // Appended after the test/production choice, so both servers use the same game path.
-            CDN_URL += "com.g5e.hiddencity.winrt.g5en";
+            CDN_URL += Config.XPROMO_ID;
             m_GameName = GetTextForCurrentLanguage(Config.GAME_NAME);
             Trace.WriteLine("[G5INSTALLER] Info: UICulture - '" + CultureInfo.CurrentUICulture.ToString() + "'");
             Trace.WriteLine("[G5INSTALLER] Info: CDN - '" + CDN_URL + "'");
@@ -265,27 +265,27 @@ namespace GameSetup
             string versionText = m_ServerVersion;
             if (m_Installed == null)
             {
-                format = "TEXT_INSTALL_GAME";
-                key = "TEXT_INSTALL";
+                format = Localization.TEXT_INSTALL_GAME;
+                key = Localization.TEXT_INSTALL;
             }
             else
             {
                 if (!IsActualVersion())
                 {
-                    format = "TEXT_UPDATE_GAME";
-                    key = "TEXT_UPDATE";
+                    format = Localization.TEXT_UPDATE_GAME;
+                    key = Localization.TEXT_UPDATE;
                 }
                 else
                 {
-                    format = "TEXT_LAUNCH_GAME";
-                    key = "TEXT_LAUNCH";
+                    format = Localization.TEXT_LAUNCH_GAME;
+                    key = Localization.TEXT_LAUNCH;
                     versionText = string.Format("{0}.{1}.{2}.{3}", m_Installed.Id.Version.Major, m_Installed.Id.Version.Minor,
                         m_Installed.Id.Version.Build, m_Installed.Id.Version.Revision);
                 }
             }
             // The localized template gets the game name as its {0} placeholder.
-            TryInitTextControl("GAME_NAME_TEXT", string.Format(Localization.GetString(format), m_GameName));
-            TryInitTextControl("GAME_VERSION_TEXT", versionText);
+            TryInitTextControl(Localization.GAME_NAME_CONTROL, string.Format(Localization.GetString(format), m_GameName));
+            TryInitTextControl(Localization.GAME_VERSION_CONTROL, versionText);
             Button button = (Button)FindName("ACTION_BUTTON");
             string buttonText = Localization.GetString(key);
             button.Content = (string.IsNullOrEmpty(buttonText) ? button.Content : buttonText);
@@ -293,7 +293,7 @@ namespace GameSetup
 
         private void LaunchGameAndShutdown()
         {
-            string requestUri = "pgplg5store9:?g5tid=" + TRACKING_ID;
+            string requestUri = Config.PGPL_PROTOCOL + ":?g5tid=" + TRACKING_ID;
             // The window is hidden at once. The app shuts down only after the launch request
             // finishes, whether or not it succeeded.
             Hide();
@@ -339,11 +339,10 @@ namespace GameSetup
             {
             }
             // Chosen once at startup from whether the game was installed then.
-            m_TextProgressTemplate = Localization.GetString((m_Installed == null) ? "TEXT_INSTALLING" : "TEXT_UPDATING");
+            m_TextProgressTemplate = Localization.GetString((m_Installed == null) ? Localization.TEXT_INSTALLING : Localization.TEXT_UPDATING);
             UpdateSituationalText();
-            TryInitTextControl("CAPABILITIES_TEXT", "");
-            TryInitTextControl("CAPABILITIES_LIST_TEXT", "");
-            TryInitTextControl("CAPABILITIES_LIST_TEXT", "");
+            TryInitTextControl(Localization.CAPABILITIES_CONTROL, "");
+            TryInitTextControl(Localization.CAPABILITIES_LIST_CONTROL, "");
         }
 
         private void UpdateProgress(uint _Progress)
@@ -398,7 +397,7 @@ namespace GameSetup
                 using (StreamWriter streamWriter = new StreamWriter(path))
                 {
                     streamWriter.WriteLine("[InternetShortcut]");
-                    streamWriter.WriteLine("URL=pgplg5store9:?");
+                    streamWriter.WriteLine("URL=" + Config.PGPL_PROTOCOL + ":?");
                 }
             }
             catch
@@ -422,7 +421,7 @@ namespace GameSetup
 
         private string GetAppxLocalPath()
         {
-            return Path.GetTempPath() + "G5Installer\\com.g5e.hiddencity.winrt.g5en\\" + m_FileName;
+            return Path.GetTempPath() + "G5Installer\\" + Config.XPROMO_ID + "\\" + m_FileName;
         }
 
         private void InstallGame()
@@ -458,7 +457,7 @@ namespace GameSetup
             string gameUrl = GetGameUrl();
             string appxLocalPath = GetAppxLocalPath();
             string installerFolder = Path.GetTempPath() + "G5Installer";
-            string xpromoFolder = installerFolder + "\\com.g5e.hiddencity.winrt.g5en";
+            string xpromoFolder = installerFolder + "\\" + Config.XPROMO_ID;
             try
             {
                 if (!Directory.Exists(installerFolder))
@@ -506,7 +505,7 @@ namespace GameSetup
             {
                 Application.Current.Dispatcher.InvokeAsync(new Action(delegate
                 {
-                    ShowError(Localization.GetString("TEXT_INTERNET_ERROR"));
+                    ShowError(Localization.GetString(Localization.TEXT_INTERNET_ERROR));
                 }));
                 return;
             }
