@@ -72,10 +72,10 @@ namespace GameSetup
 
 			Trace.WriteLine("[G5INSTALLER] Info: download server info from '" + xmlUrl + "'");
 
-			PackageManager _PackageManager = new PackageManager();
+			PackageManager packageManager = new PackageManager();
 			// An empty user security identifier means the current user, so only packages installed
 			// for this user are found.
-			foreach (Package package in _PackageManager.FindPackagesForUser(""))
+			foreach (Package package in packageManager.FindPackagesForUser(""))
 			{
 				if (package.Id.Name == m_PackageName)
 				{
@@ -198,7 +198,7 @@ namespace GameSetup
 			{
 				PackageManager packageManager = new PackageManager();
 				var operation = packageManager.AddPackageByAppInstallerFileAsync(new Uri(m_CDNRoot + "/" + m_AppFileName), AddPackageByAppInstallerOptions.ForceTargetAppShutdown, packageManager.GetDefaultPackageVolume());
-				operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, DeploymentProgress progress)
+				operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, DeploymentProgress progress)
 				{
 					if (m_OnInstallProgress != null)
 					{
@@ -206,7 +206,7 @@ namespace GameSetup
 					}
 				};
 
-				operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, AsyncStatus progress)
+				operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, AsyncStatus asyncStatus)
 				{
 					if (m_OnInstallCompleted != null)
 					{
@@ -308,18 +308,18 @@ namespace GameSetup
 
 			String appxLocalPath = xpromoFolder + @"\" + m_AppFileName;
 
-			PackageManager _PackageManager = new PackageManager();
+			PackageManager packageManager = new PackageManager();
 			Trace.WriteLine("[G5INSTALLER] Info: install appx from '" + appxLocalPath + "'");
 			// The progress bar is split so that downloading fills 0-75 and deployment fills
 			// 75-100; for example, a 40 percent deployment reports 75 + 10 = 85. m_Dependencies
 			// holds only URIs whose Architecture matched this machine, and it stays empty if
 			// server info has not arrived yet or failed.
-			var operation = _PackageManager.AddPackageAsync(
+			var operation = packageManager.AddPackageAsync(
 															new Uri(appxLocalPath),
 															m_Dependencies,
 															DeploymentOptions.ForceApplicationShutdown
 															);
-			operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, DeploymentProgress progress)
+			operation.Progress = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, DeploymentProgress progress)
 			{
 				if (m_OnInstallProgress != null)
 				{
@@ -327,7 +327,7 @@ namespace GameSetup
 				}
 			};
 
-			operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> status, AsyncStatus progress)
+			operation.Completed = delegate (IAsyncOperationWithProgress<DeploymentResult, DeploymentProgress> asyncOperation, AsyncStatus asyncStatus)
 			{
 				// The downloaded package is deleted whether deployment succeeded or failed.
 				File.Delete(appxLocalPath);
@@ -395,21 +395,21 @@ namespace GameSetup
 				var dependenciesRoot = document.DocumentElement.GetElementsByTagName("Dependencies");
 				if (dependenciesRoot.Count > 0)
 				{
-					foreach (XmlNode dependence in dependenciesRoot[0])
+					foreach (XmlNode dependencyNode in dependenciesRoot[0])
 					{
-						if (dependence.Name != "Package")
+						if (dependencyNode.Name != "Package")
 						{
 							continue;
 						}
 
 						// A Package element without an Architecture or Uri attribute throws here,
 						// and the whole server info is then reported as failed.
-						if (!selectedDependencies.Contains(dependence.Attributes["Architecture"].Value))
+						if (!selectedDependencies.Contains(dependencyNode.Attributes["Architecture"].Value))
 						{
 							continue;
 						}
 
-						String fullName = m_CDNRoot + "/" + dependence.Attributes["Uri"].Value;
+						String fullName = m_CDNRoot + "/" + dependencyNode.Attributes["Uri"].Value;
 						// The HashSet drops repeated URIs, so each dependency is logged and passed
 						// to AddPackageAsync only once.
 						if (fileDependencies.Add(fullName))

@@ -273,9 +273,9 @@ namespace GameSetup
             }
             // A final English lookup. It covers cultures whose parent chain never passes through
             // "en", and keys that exist only in the English table.
-            var result2 = GetValue("en", _Param);
-            if (result2 != null)
-                return result2;
+            var englishResult = GetValue("en", _Param);
+            if (englishResult != null)
+                return englishResult;
             // Returns an empty string instead of null, so UI bindings and string.Format calls on
             // the result do not throw when a key exists in no table.
             return "";

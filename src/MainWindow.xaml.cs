@@ -258,36 +258,36 @@ namespace GameSetup
 
         private void UpdateSituationalText()
         {
-            string format;
-            string key;
+            string gameNameKey;
+            string buttonKey;
             // Shows the server version when installing or updating, and the installed version when
             // launching.
             string versionText = m_ServerVersion;
             if (m_Installed == null)
             {
-                format = Localization.TEXT_INSTALL_GAME;
-                key = Localization.TEXT_INSTALL;
+                gameNameKey = Localization.TEXT_INSTALL_GAME;
+                buttonKey = Localization.TEXT_INSTALL;
             }
             else
             {
                 if (!IsActualVersion())
                 {
-                    format = Localization.TEXT_UPDATE_GAME;
-                    key = Localization.TEXT_UPDATE;
+                    gameNameKey = Localization.TEXT_UPDATE_GAME;
+                    buttonKey = Localization.TEXT_UPDATE;
                 }
                 else
                 {
-                    format = Localization.TEXT_LAUNCH_GAME;
-                    key = Localization.TEXT_LAUNCH;
+                    gameNameKey = Localization.TEXT_LAUNCH_GAME;
+                    buttonKey = Localization.TEXT_LAUNCH;
                     versionText = string.Format("{0}.{1}.{2}.{3}", m_Installed.Id.Version.Major, m_Installed.Id.Version.Minor,
                         m_Installed.Id.Version.Build, m_Installed.Id.Version.Revision);
                 }
             }
             // The localized template gets the game name as its {0} placeholder.
-            TryInitTextControl(Localization.GAME_NAME_CONTROL, string.Format(Localization.GetString(format), m_GameName));
+            TryInitTextControl(Localization.GAME_NAME_CONTROL, string.Format(Localization.GetString(gameNameKey), m_GameName));
             TryInitTextControl(Localization.GAME_VERSION_CONTROL, versionText);
             Button button = (Button)FindName("ACTION_BUTTON");
-            string buttonText = Localization.GetString(key);
+            string buttonText = Localization.GetString(buttonKey);
             button.Content = (string.IsNullOrEmpty(buttonText) ? button.Content : buttonText);
         }
 
